@@ -1,7 +1,9 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 public class City : MonoBehaviour
 {
@@ -287,7 +289,7 @@ public class City : MonoBehaviour
         // Make a list of all available lamp points (state = 0)
         foreach (LampPoint point in LampPoints)
         {
-            if (point.state == LampState.Off)
+            if (point.state == LampState.Empty)
             {
                 SmallLampPoints.Add(point);
             }

@@ -6,7 +6,7 @@ public class DestroyableLight : Destroyable
 	// Using the inherited destroyable class which off is used by common items
 	private void Start () 
     {
-
+        MaxHealth = 100.0f;
 	}
 
     public override void Attack()

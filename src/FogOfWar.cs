@@ -30,6 +30,8 @@ public class FogOfWar : MonoBehaviour
         {
             renderer.material.SetFloat("_XPlayer", hit.textureCoord.x);
             renderer.material.SetFloat("_YPlayer", hit.textureCoord.y);         
+            FOWTile tile = hit.collider.GetComponent<FOWTile>();
+            if (tile != null) tile.SetInvisible();
         }
 	}
 }

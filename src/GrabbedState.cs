@@ -24,7 +24,7 @@ public class GrabbedState : PlayerSMState<Player>
         if (player.IsLocalPlayer)
         {
             PlayerTips.Tips.ShowHint(PlayerTips.Messages.VillagerGrabbed);
-            AmbiencePlayer.PlayTrack(AmbiencePlayer.a.Dragged);
+            AmbiencePlayer.PlayTrack(AmbiencePlayer.Instance.Dragged);
         }
         elapsedConvertedTime = 0;
         player.GetComponent<Grabbable>().enabled = false;

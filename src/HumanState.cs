@@ -98,7 +98,7 @@ public class HumanState : PlayerSMState<Player>
 				PlayerTips.Tips.ShowHint(PlayerTips.Messages.PingMessage);
 			}
 
-			if(Player.Controls == ControlScheme.Mouse)
+			if(Player.Controls == Player.ControlScheme.Mouse)
 			{
                 //Mouse clicking and target selection
                 RaycastHit hitInfo;
@@ -112,7 +112,7 @@ public class HumanState : PlayerSMState<Player>
 
                 inputVector = new Vector3(input.Horizontal1, 0, input.Vertical1);
 
-			}else if(Player.Controls == ControlScheme.Controller)
+			}else if(Player.Controls == Player.ControlScheme.Gamepad)
 			{
 
 				var rotationVector = new Vector3(input.Horizontal2, 0, input.Vertical2);
@@ -176,7 +176,7 @@ public class HumanState : PlayerSMState<Player>
             if (counter >= timeBetweenThemePlaying)
             {
                 Debug.Log("Playing Theme!");
-                player.sfx.Play(AmbiencePlayer.a.Theme, .25f);
+                player.sfx.Play(AmbiencePlayer.Instance.Theme, .25f);
                 counter = 0;
             }
         }

@@ -23,7 +23,7 @@ public class LampPoint : MonoBehaviour
 	Material currentMaterial;
 
 	GameObject currentLamp;
-	List<ParticleSystem> buildingParticles;
+	System.Collections.Generic.List<ParticleSystem> buildingParticles;
 	SphereCollider LightTrigger;
     
     private Timer attackTimer = new Timer();
@@ -89,7 +89,7 @@ public class LampPoint : MonoBehaviour
 		LargeLamp.transform.localPosition = new Vector3(0,2f,0);
 
 
-		buildingParticles = new List<ParticleSystem>();
+		buildingParticles = new System.Collections.Generic.List<ParticleSystem>();
 		
 		ParticleSystem[] allParticles = GetComponentsInChildren<ParticleSystem>();
 

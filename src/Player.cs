@@ -79,7 +79,7 @@ public class Player : MonoBehaviour
     public Quaternion Rotation;
 
     [HideInInspector]
-    public List<Player> otherPlayers;
+    public System.Collections.Generic.List<Player> otherPlayers;
 
     public int Layer
     {
@@ -139,7 +139,7 @@ public class Player : MonoBehaviour
 
     public GameObject footstepPrefab;
 
-    List<ParticleSystem> ShadeParticles = new List<ParticleSystem>(); 
+    System.Collections.Generic.List<ParticleSystem> ShadeParticles = new System.Collections.Generic.List<ParticleSystem>(); 
 
     void Awake()
     {
@@ -621,7 +621,7 @@ public class Player : MonoBehaviour
     {
         if (otherPlayers == null)
         {
-            otherPlayers = new List<Player>();
+            otherPlayers = new System.Collections.Generic.List<Player>();
         }
 
         otherPlayers.Clear();

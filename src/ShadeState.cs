@@ -1,6 +1,5 @@
 using UnityEngine;
 using TNet;
-using Prime31;
 public class ShadeState : PlayerSMState<Player>
 {
     private float timeNotInLight = 0;
@@ -32,8 +31,8 @@ public class ShadeState : PlayerSMState<Player>
 		if(player.IsLocalPlayer)
 		{
             PlayerTips.Tips.ShowHint(PlayerTips.Messages.ShadeStart);
-            AmbiencePlayer.PlayTrack(AmbiencePlayer.a.Ambience4);
-            AmbiencePlayer.Volume(AmbiencePlayer.a.Ambience4, 0.5f); 
+            AmbiencePlayer.PlayTrack(AmbiencePlayer.Instance.Ambience4);
+            AmbiencePlayer.Volume(AmbiencePlayer.Instance.Ambience4, 0.5f); 
 
             Camera.main.GetComponent<PlayerCam>().FocusPointDistanceToPlayer = player.Settings.Shade.FocusPointDistanceToPlayer;
             foreach(Player other in player.otherPlayers)

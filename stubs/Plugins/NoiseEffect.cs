@@ -1,0 +1,8 @@
+// Stand-in for the NoiseEffect image effect (Unity 4 Standard Assets): holds its grain settings; nothing is drawn.
+using UnityEngine;
+
+public class NoiseEffect : MonoBehaviour
+{
+    public float grainIntensityMin = 0.1f;
+    public float grainIntensityMax = 0.2f;
+}
