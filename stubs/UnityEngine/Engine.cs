@@ -410,11 +410,22 @@ namespace UnityEngine
                 if (parts.Count > 0)
                 {
                     Vector3 p = go.transform.position;
-                    text.Append(Format("obj {0} pos ({1:0.0},{2:0.0},{3:0.0}) layer {4}: ", go.name, p.x, p.y, p.z, LayerMask.LayerToName(go.layer)));
+                    string name = go.name;
+                    for (Transform t = go.transform.parent; t != null; t = t.parent)
+                    {
+                        bool rootLayer = t.parent == null && t.gameObject.layer != go.layer;
+                        name = t.name + (rootLayer ? "[" + LayerMask.LayerToName(t.gameObject.layer) + "]" : "") + "/" + name;
+                    }
+                    text.Append(Format("obj {0} pos ({1:0.0},{2:0.0},{3:0.0}) layer {4}: ", name, Round(p.x), Round(p.y), Round(p.z), LayerMask.LayerToName(go.layer)));
                     text.Append(string.Join("; ", parts)).Append('\n');
                 }
             }
             return text.ToString();
+        }
+
+        static float Round(float v)
+        {
+            return (float)Math.Round(v, 1) + 0f;
         }
 
         internal static string Format(string format, params object[] args)
