@@ -99,7 +99,7 @@ static class G
 }
 
 // One example process (host or joined client) driven through stdin; stdout is collected.
-sealed class Proc : IDisposable
+public sealed class Proc : IDisposable
 {
     readonly Process p;
     readonly List<string> lines = new List<string>();

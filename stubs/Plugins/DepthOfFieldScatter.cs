@@ -3,4 +3,8 @@ using UnityEngine;
 
 public class DepthOfFieldScatter : MonoBehaviour
 {
+    protected override string Shows()
+    {
+        return enabled ? "depth of field" : null;
+    }
 }

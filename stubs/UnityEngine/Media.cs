@@ -180,7 +180,7 @@ namespace UnityEngine
             own = false;
         }
 
-        internal override string Shows()
+        protected internal override string Shows()
         {
             return enabled ? Engine.Format("renderer a={0:0.00}", sharedMaterial ? sharedMaterial.color.a : 1) : null;
         }
@@ -196,7 +196,7 @@ namespace UnityEngine
         public float range = 10, intensity = 1, spotAngle = 30;
         public Color color = Color.white;
 
-        internal override string Shows()
+        protected internal override string Shows()
         {
             return enabled ? Engine.Format("light {0} range={1:0.0} i={2:0.00}", type, range, intensity) : null;
         }
@@ -290,7 +290,7 @@ namespace UnityEngine
             shots = shots.ConvertAll(s => new KeyValuePair<AudioClip, float>(s.Key, s.Value - Time.deltaTime)).FindAll(s => s.Value > 0);
         }
 
-        internal override string Shows()
+        protected internal override string Shows()
         {
             List<string> sounds = new List<string>();
             if (playing)
@@ -408,7 +408,7 @@ namespace UnityEngine
             }
         }
 
-        internal override string Shows()
+        protected internal override string Shows()
         {
             List<AnimationState> playing = states.FindAll(s => s.enabled);
             return playing.Count > 0 && enabled ? "anim " + string.Join(", ", playing.ConvertAll(s => s.name)) : null;
@@ -436,7 +436,7 @@ namespace UnityEngine
             playing = false;
         }
 
-        internal override string Shows()
+        protected internal override string Shows()
         {
             return playing && enableEmission ? "particles" : null;
         }

@@ -160,7 +160,7 @@ namespace UnityEngine
             awoken = true;
         }
 
-        internal virtual string Shows()
+        protected internal virtual string Shows()
         {
             return null;
         }
