@@ -78,6 +78,7 @@ static class G
     public static void Press(KeyCode key)
     {
         Hold(0.02f, key);
+        Engine.Step();
     }
 
     public static void Click(float x, float y)
@@ -179,5 +180,42 @@ public sealed class Proc : IDisposable
         {
             p.Kill();
         }
+    }
+}
+
+static class More
+{
+    public static LampPoint Lamp(float x, float z)
+    {
+        return G.All<LampPoint>().First(l => l.transform.position.x == x && l.transform.position.z == z);
+    }
+
+    public static LampPoint Lit()
+    {
+        return G.All<LampPoint>().First(l => l.state == LampState.Small);
+    }
+
+    // The GUI lines of every frame of the run, in order, each once.
+    public static List<string> Watch(float seconds)
+    {
+        List<string> seen = new List<string>();
+        for (int i = 0; i < seconds * 50; i++)
+        {
+            Engine.Step();
+            seen.AddRange(Engine.Show().Split('\n').Where(l => l.StartsWith("gui") && !seen.Contains(l)));
+        }
+        return seen;
+    }
+}
+
+// Records the answers a player's object gets on an RFC.
+public class Spy : MonoBehaviour
+{
+    public List<object[]> Got = new List<object[]>();
+
+    [TNet.RFC(202)]
+    void Answer(object[] args)
+    {
+        Got.Add(args);
     }
 }

@@ -76,6 +76,23 @@ public class Net : IClassFixture<Session>
         return new[] { 1, 3 }.Select(i => float.Parse(m.Groups[i].Value, CultureInfo.InvariantCulture)).ToArray();
     }
 
+    static string[] Lamps(string show)
+    {
+        return show.Split('\n').Where(l => l.Contains("Lamp(Clone)")).ToArray();
+    }
+
+    static string Sec(float d)
+    {
+        return (Math.Abs(d) / 12).ToString("0.00", CultureInfo.InvariantCulture);
+    }
+
+    // The shade walks to x, z: south or north first, then west or east.
+    void Walk(float x, float z)
+    {
+        float[] b = Pos(s.Of(s.Shade).Show(), "Local player:" + s.Shade);
+        s.Of(s.Shade).Show("hold " + (b[1] > z ? "S " : "W ") + Sec(b[1] - z), "hold " + (b[0] > x ? "A " : "D ") + Sec(b[0] - x), "wait 0.3");
+    }
+
     [Fact] // Job 2
     public void Job02_ClientJoinsAndBothSeeBothPlayers()
     {
@@ -83,6 +100,8 @@ public class Net : IClassFixture<Session>
         string host = s.Host.Show(), client = s.Client.Show();
         Assert.Equal(Pos(host, "Network player:2"), Pos(client, "Local player:2"));
         Assert.Equal(Pos(client, "Network player:1"), Pos(host, "Local player:1"));
+        Assert.Equal(Lamps(host), Lamps(client));
+        Assert.Equal(2, Lamps(client).Count(l => l.Contains("SmallLamp")));
     }
 
     [Fact] // Job 4
@@ -126,18 +145,48 @@ public class Net : IClassFixture<Session>
         Assert.Contains(s.Of(s.Shade).Show().Split('\n'), l => l.StartsWith("gui") && l.Contains("Ping"));
     }
 
+    [Fact] // Job 15
+    public void Job15_VillagerSeesOthersOnlyInTheLanternViewShadeSeesAll()
+    {
+        Proc v = s.Of(s.Villager);
+        string shade = "Network player:" + s.Shade;
+        float[] a = Pos(v.Show("mouse 640 0", "wait 2"), "Local player:" + s.Villager);
+        Assert.Matches(shade + @"\[InvisibleToPlayer\]/MeshShade .* a=-?0.0\d", v.Show());
+        Walk(a[0] + 2, a[1] + 5);
+        Assert.Matches(shade + "/MeshShade pos \\S+ layer Default: renderer a=(?!0.00)", v.Show("wait 0.5"));
+        Assert.Matches("Network player:" + s.Villager + @"\S*/MeshVillager .* a=1.00", s.Of(s.Shade).Show());
+        Walk(a[0] + 2, a[1] - 2);
+    }
+
+    // The shade comes to the back of the villager, who faces north (or turns round to see it), and grabs.
+    string Grab(bool seen)
+    {
+        Proc v = s.Of(s.Villager);
+        float[] a = Pos(v.Show("mouse 640 0", "wait 2"), "Local player:" + s.Villager);
+        Walk(a[0] + 2, a[1] - 2);
+        Walk(a[0], a[1] - 2);
+        s.Of(s.Shade).Show("hold W 0.25");
+        if (seen)
+        {
+            v.Show("mouse 640 720", "wait 2");
+        }
+        s.Of(s.Shade).Show("press Space", "wait 0.5");
+        return v.Show();
+    }
+
+    [Fact] // Job 10, refused
+    public void Job98_VillagerWhoSeesTheShadeIsNotGrabbed()
+    {
+        Assert.DoesNotContain("Dragged", Grab(true));
+        Assert.Equal(s.Shade, ShadeId(s.Of(s.Shade).Show()));
+        s.Of(s.Villager).Show("mouse 640 0", "wait 2.5");
+    }
+
     [Fact] // Job 10: last, it converts the villager
     public void Job99_ShadeGrabsUnseenVillagerAndConvertsIt()
     {
         Proc v = s.Of(s.Villager), sh = s.Of(s.Shade);
-        v.Do("mouse 640 0");
-        float[] a = Pos(v.Show("wait 0.3"), "Local player:" + s.Villager), b = Pos(sh.Show(), "Local player:" + s.Shade);
-        string Sec(float d)
-        {
-            return (Math.Abs(d) / 12).ToString("0.00", CultureInfo.InvariantCulture);
-        }
-        sh.Show("hold S " + Sec(b[1] - a[1] + 2), "hold " + (b[0] > a[0] ? "A " : "D ") + Sec(b[0] - a[0]), "hold W 0.25", "press Space", "wait 0.5");
-        string grabbed = v.Show();
+        string grabbed = Grab(false);
         Assert.Matches("Local player:" + s.Villager + @"\S*/MeshVillager .*anim Villager_Dragged", grabbed);
         Assert.Matches("Local player:" + s.Shade + @"\S*/MeshShade .*anim Shade_", sh.Show());
         sh.Show("wait 5.5");
