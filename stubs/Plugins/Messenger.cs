@@ -14,14 +14,6 @@ public static class Messenger
         Add(eventType, handler);
     }
 
-    public static void Invoke(string eventType)
-    {
-        foreach (Callback c in Listeners(eventType))
-        {
-            c();
-        }
-    }
-
     internal static void Add(string eventType, Delegate handler)
     {
         List<Delegate> list;

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
+        MiddleLeft, MiddleCenter
     }
 
     public class RectOffset

@@ -12,9 +12,6 @@ namespace UnityEngine
             this.x = x;
             this.y = y;
         }
-
-        public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-        public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
     }
 
     public struct Vector3
@@ -73,11 +70,6 @@ namespace UnityEngine
             return other is Vector3 && x.Equals(((Vector3)other).x) && y.Equals(((Vector3)other).y) && z.Equals(((Vector3)other).z);
         }
 
-        public override int GetHashCode()
-        {
-            return HashCode.Combine(x, y, z);
-        }
-
         public override string ToString()
         {
             return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z);
@@ -114,19 +106,6 @@ namespace UnityEngine
             return v + q.w * t + Vector3.Cross(u, t);
         }
 
-        public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
-        public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
-
-        public override bool Equals(object other)
-        {
-            return other is Quaternion && this == (Quaternion)other;
-        }
-
-        public override int GetHashCode()
-        {
-            return HashCode.Combine(x, y, z, w);
-        }
-
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
@@ -144,34 +123,6 @@ namespace UnityEngine
         }
 
         public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
-
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                float r02 = 2 * (x * z + w * y), r22 = 1 - 2 * (x * x + y * y);
-                float r10 = 2 * (x * y + w * z), r11 = 1 - 2 * (x * x + z * z), r12 = 2 * (y * z - w * x);
-                float ex = MathF.Asin(Mathf.Clamp(-r12, -1, 1)), ey, ez;
-                if (MathF.Abs(r12) < 0.9999f)
-                {
-                    ey = MathF.Atan2(r02, r22);
-                    ez = MathF.Atan2(r10, r11);
-                }
-                else
-                {
-                    ey = MathF.Atan2(-2 * (x * z - w * y), 1 - 2 * (y * y + z * z));
-                    ez = 0;
-                }
-                return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
-            }
-            set { this = Euler(value); }
-        }
-
-        static float Wrap(float radians)
-        {
-            float d = radians * Mathf.Rad2Deg % 360;
-            return d < 0 ? d + 360 : d + 0;
-        }
 
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
@@ -525,18 +476,11 @@ namespace UnityEngine
 
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
-        public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
         public static float Clamp01(float v) { return Clamp(v, 0, 1); }
         public static int CeilToInt(float f) { return (int)MathF.Ceiling(f); }
         public static float Abs(float f) { return MathF.Abs(f); }
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
-        public static float Sqrt(float f) { return MathF.Sqrt(f); }
-
-        public static bool Approximately(float a, float b)
-        {
-            return MathF.Abs(b - a) < MathF.Max(1E-06f * MathF.Max(MathF.Abs(a), MathF.Abs(b)), 1.1E-44f);
-        }
     }
 
     public static class Random

@@ -11,7 +11,7 @@ namespace UnityEngine
 
     public enum WrapMode
     {
-        Default = 0, Once = 1, Loop = 2
+        Once = 1, Loop = 2
     }
 
     public static class Time
@@ -35,11 +35,6 @@ namespace UnityEngine
         public static void Log(object message)
         {
             Console.WriteLine(message);
-        }
-
-        public static void LogWarning(object message)
-        {
-            Console.WriteLine("Warning: " + message);
         }
 
         public static void LogError(object message)
@@ -194,7 +189,6 @@ namespace UnityEngine
     {
         public LightType type = LightType.Point;
         public float range = 10, intensity = 1, spotAngle = 30;
-        public Color color = Color.white;
 
         protected internal override string Shows()
         {
@@ -317,7 +311,7 @@ namespace UnityEngine
         internal bool enabled;
 
         public string name;
-        public float speed = 1, time, weight;
+        public float speed = 1, time;
 
         public float length
         {
@@ -343,11 +337,6 @@ namespace UnityEngine
             get { return states.Find(s => s.name == name); }
         }
 
-        public bool isPlaying
-        {
-            get { return states.Exists(s => s.enabled); }
-        }
-
         public void AddClip(AnimationClip clip, string newName)
         {
             AnimationState state = new AnimationState();
@@ -369,7 +358,6 @@ namespace UnityEngine
             {
                 states.ForEach(s => s.enabled = false);
                 state.enabled = true;
-                state.weight = 1;
             }
         }
 
@@ -378,7 +366,6 @@ namespace UnityEngine
             AnimationState state = this[animation];
             if (state != null)
             {
-                state.weight = targetWeight;
                 state.enabled = targetWeight > 0;
             }
         }

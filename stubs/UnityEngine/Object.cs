@@ -128,11 +128,6 @@ namespace UnityEngine
             return gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return gameObject.GetComponent(type);
-        }
-
         public T[] GetComponents<T>() where T : Component
         {
             return gameObject.GetComponents<T>();
@@ -438,7 +433,6 @@ namespace UnityEngine
 
         public Vector3 eulerAngles
         {
-            get { return rotation.eulerAngles; }
             set { rotation = Quaternion.Euler(value); }
         }
 
@@ -450,11 +444,6 @@ namespace UnityEngine
         public Vector3 forward
         {
             get { return rotation * Vector3.forward; }
-        }
-
-        public int childCount
-        {
-            get { return children.Count; }
         }
 
         public int GetChildCount()

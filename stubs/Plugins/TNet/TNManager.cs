@@ -16,7 +16,6 @@ public class TNManager : MonoBehaviour
     internal const byte Call = 0, Spawn = 1, Welcome = 2, Joined = 3, Left = 4;
 
     public static GameObject[] objects;
-    public static int port;
 
     static readonly object sync = new object();
     static readonly SortedDictionary<int, TNPlayer> peers = new SortedDictionary<int, TNPlayer>();
@@ -61,7 +60,6 @@ public class TNManager : MonoBehaviour
         nextId = 2;
         TcpListener l = listener = new TcpListener(IPAddress.Any, port);
         l.Start();
-        TNManager.port = ((IPEndPoint)l.LocalEndpoint).Port;
         new Thread(() =>
         {
             try

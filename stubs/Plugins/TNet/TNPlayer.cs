@@ -20,15 +20,5 @@ namespace TNet
         {
             return !(a == b);
         }
-
-        public override bool Equals(object obj)
-        {
-            return obj is TNPlayer && ((TNPlayer)obj).id == id;
-        }
-
-        public override int GetHashCode()
-        {
-            return id;
-        }
     }
 }
