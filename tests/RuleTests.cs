@@ -191,6 +191,17 @@ public class Rules
     }
 
     [Fact]
+    public void LampHitByAnotherProcessGoesOutOnTheHostOnTheSecondHit()
+    {
+        G.Start();
+        LampPoint lamp = More.Lit();
+        G.Rfc(lamp, GlobalNames.RFCFUNCTIONS.LampAttacked);
+        Assert.Equal(LampState.Small, lamp.state);
+        G.Rfc(lamp, GlobalNames.RFCFUNCTIONS.LampAttacked);
+        Assert.Equal(LampState.Empty, lamp.state);
+    }
+
+    [Fact]
     public void ShadeLosesHealthInLightAndRegainsItOnlyAfterTheCooldown()
     {
         Player p = G.Shade();
