@@ -25,9 +25,9 @@ public static class Program
         {
             TNManager.Host(int.Parse(args[1]), args[2]);
         }
-        else
+        else if (!TNManager.Join(args[1], args[2]))
         {
-            TNManager.Join(args[1], args[2]);
+            return 1;
         }
         Engine.LoadLevel(GlobalNames.SCENES.London, London.Build);
         new Thread(ReadCommands) { IsBackground = true }.Start();

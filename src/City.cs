@@ -300,9 +300,9 @@ public class City : MonoBehaviour
         {
             Tuple<LampPoint, float> pointTuple = new Tuple<LampPoint,float>(point, float.MaxValue);
 
-            foreach (LampPoint otherPoint in SmallLampPoints)
+            foreach (LampPoint otherPoint in LampPoints)
 			{
-				if (point == otherPoint)
+				if (otherPoint.state == LampState.Empty)
 					continue;
 
                 float distance = Vector3.Distance(otherPoint.transform.position, point.transform.position);

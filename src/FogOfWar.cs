@@ -21,17 +21,17 @@ public class FogOfWar : MonoBehaviour
             player = GameObject.FindGameObjectWithTag("Game").GetComponent<City>().LocalPlayer;
         }        
 
-        RaycastHit hit;
-        Physics.Raycast(mainCamera.transform.position, (player.transform.position + player.transform.forward * 2) - mainCamera.transform.position, 
-            out hit,
-            Vector3.Distance(mainCamera.transform.position, player.transform.position), 1 << LayerMask.NameToLayer("FogOfWar"));
-
-        if (hit.collider)
+        foreach (RaycastHit hit in Physics.RaycastAll(mainCamera.transform.position, (player.transform.position + player.transform.forward * 2) - mainCamera.transform.position, 
+            Vector3.Distance(mainCamera.transform.position, player.transform.position), 1 << LayerMask.NameToLayer("FogOfWar")))
         {
+            FOWTile tile = hit.collider.GetComponent<FOWTile>();
+            if (tile != null)
+            {
+                tile.SetInvisible();
+                continue;
+            }
             renderer.material.SetFloat("_XPlayer", hit.textureCoord.x);
             renderer.material.SetFloat("_YPlayer", hit.textureCoord.y);         
-            FOWTile tile = hit.collider.GetComponent<FOWTile>();
-            if (tile != null) tile.SetInvisible();
         }
 	}
 }

@@ -38,7 +38,7 @@ public class SpawnPoint : MonoBehaviour
 				if (!hasBeenUsed [i] || IsAllFalse (hasBeenUsed))
 				{
 					done = true;
-					result.Add(go);
+					result.Add(SpawnPoints[i]);
 					hasBeenUsed[i] = true;
 				}
 			}

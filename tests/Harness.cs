@@ -136,6 +136,18 @@ public sealed class Proc : IDisposable
         p.StandardInput.Flush();
     }
 
+    public int ExitCode
+    {
+        get
+        {
+            if (p.WaitForExit(30000))
+            {
+                p.WaitForExit();
+            }
+            return p.ExitCode;
+        }
+    }
+
     // Runs the commands, then `show`; returns that screen.
     public string Show(params string[] commands)
     {

@@ -183,11 +183,13 @@ public class Jobs
     public void Job20_FogFollowsThePlayerAndItsTileFadesAway()
     {
         Player p = G.Start();
-        G.Run(1.5f);
+        G.Run(0.5f);
+        Assert.InRange(G.All<FogOfWar>()[0].renderer.material.GetFloat("_XPlayer"), 0.4f, 0.6f);
+        Assert.InRange(G.All<FogOfWar>()[0].renderer.material.GetFloat("_YPlayer"), 0.4f, 0.6f);
+        G.Run(1);
         string s = Engine.Show();
         Assert.Equal(3, s.Split('\n').Count(l => l.StartsWith("obj FogTile")));
-        Assert.DoesNotContain("FogTile pos (-25.0,5.5,-25.0)", s);
-        Assert.InRange(G.All<FogOfWar>()[0].renderer.material.GetFloat("_XPlayer"), 0.3f, 0.6f);
+        Assert.DoesNotContain(string.Format("FogTile pos ({0}.0,5.5,{1}.0)", 25 * System.Math.Sign(p.transform.position.x), 25 * System.Math.Sign(p.transform.position.z)), s);
     }
 
     [Fact]

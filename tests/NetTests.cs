@@ -21,6 +21,7 @@ public sealed class Session : IDisposable
     public readonly Proc Host, Client;
     public readonly string Lobby;
     public readonly int Shade;
+    public readonly int Ahead; // the villager faces and walks north (1), or south (-1) when the shade stands north of it
 
     public Session()
     {
@@ -32,7 +33,9 @@ public sealed class Session : IDisposable
         {
         }
         Host.Do("click 640 360", "wait 2");
-        Shade = Net.ShadeId(Host.Show());
+        string start = Host.Show();
+        Shade = Net.ShadeId(start);
+        Ahead = Net.Pos(start, "player:" + Villager)[1] < Net.Pos(start, "player:" + Shade)[1] ? -1 : 1;
     }
 
     public Proc Of(int id)
@@ -86,11 +89,28 @@ public class Net : IClassFixture<Session>
         return (Math.Abs(d) / 12).ToString("0.00", CultureInfo.InvariantCulture);
     }
 
-    // The shade walks to x, z: south or north first, then west or east.
+    // Where the villager looks ahead (1) or back (-1), and its key for walking ahead.
+    string Look(int way)
+    {
+        return way * s.Ahead > 0 ? "mouse 640 0" : "mouse 640 720";
+    }
+
+    string AheadKey
+    {
+        get { return s.Ahead > 0 ? "W " : "S "; }
+    }
+
+    // Two steps beside the villager, away from the middle of London (the building stands there).
+    static float Aside(float[] a)
+    {
+        return a[0] + 2 * Math.Sign(a[0]);
+    }
+
+    // The shade walks to x, z: west or east first (never through the villager, who is not in its row), then south or north.
     void Walk(float x, float z)
     {
         float[] b = Pos(s.Of(s.Shade).Show(), "Local player:" + s.Shade);
-        s.Of(s.Shade).Show("hold " + (b[1] > z ? "S " : "W ") + Sec(b[1] - z), "hold " + (b[0] > x ? "A " : "D ") + Sec(b[0] - x), "wait 0.3");
+        s.Of(s.Shade).Show("hold " + (b[0] > x ? "A " : "D ") + Sec(b[0] - x), "hold " + (b[1] > z ? "S " : "W ") + Sec(b[1] - z), "wait 0.3");
     }
 
     [Fact] // Job 2
@@ -102,6 +122,16 @@ public class Net : IClassFixture<Session>
         Assert.Equal(Pos(client, "Network player:1"), Pos(host, "Local player:1"));
         Assert.Equal(Lamps(host), Lamps(client));
         Assert.Equal(2, Lamps(client).Count(l => l.Contains("SmallLamp")));
+    }
+
+    [Fact] // Job 2, with no host there
+    public void Job02_JoinWithNoHostEndsWithItsMessage()
+    {
+        using (Proc c = new Proc("join", "localhost:" + Proc.FreePort(), "Carol"))
+        {
+            Assert.NotEqual(0, c.ExitCode);
+            Assert.Matches(@"^Could not join localhost:\d+: ", c.Log);
+        }
     }
 
     [Fact] // Job 4
@@ -117,12 +147,12 @@ public class Net : IClassFixture<Session>
         Proc v = s.Of(s.Villager);
         string name = "player:" + s.Villager;
         float z = Pos(v.Show(), "Local " + name)[1];
-        string walking = v.Show("mouse 640 0", "hold W 0.6");
+        string walking = v.Show(Look(1), "hold " + AheadKey + "0.6");
         Assert.Matches("Local " + name + @"\S*/MeshVillager .*anim Villager_Run_Forward", walking);
         Assert.Contains("Footstep(Clone)", walking);
         Assert.Matches("Local " + name + " .*sound footstep", walking);
         float[] here = Pos(v.Show("wait 0.5"), "Local " + name), there = Pos(s.Of(s.Shade).Show(), "Network " + name);
-        Assert.InRange(here[1] - z, 2, 4);
+        Assert.InRange((here[1] - z) * s.Ahead, 2, 4);
         Assert.InRange(Math.Abs(here[1] - there[1]) + Math.Abs(here[0] - there[0]), 0, 0.3);
     }
 
@@ -150,25 +180,25 @@ public class Net : IClassFixture<Session>
     {
         Proc v = s.Of(s.Villager);
         string shade = "Network player:" + s.Shade;
-        float[] a = Pos(v.Show("mouse 640 0", "wait 2"), "Local player:" + s.Villager);
+        float[] a = Pos(v.Show(Look(1), "wait 2"), "Local player:" + s.Villager);
         Assert.Matches(shade + @"\[InvisibleToPlayer\]/MeshShade .* a=-?0.0\d", v.Show());
-        Walk(a[0] + 2, a[1] + 5);
+        Walk(Aside(a), a[1] + 5 * s.Ahead);
         Assert.Matches(shade + "/MeshShade pos \\S+ layer Default: renderer a=(?!0.00)", v.Show("wait 0.5"));
         Assert.Matches("Network player:" + s.Villager + @"\S*/MeshVillager .* a=1.00", s.Of(s.Shade).Show());
-        Walk(a[0] + 2, a[1] - 2);
+        Walk(Aside(a), a[1] - 2 * s.Ahead);
     }
 
-    // The shade comes to the back of the villager, who faces north (or turns round to see it), and grabs.
+    // The shade comes to the back of the villager, who faces ahead (or turns round to see it), and grabs.
     string Grab(bool seen)
     {
         Proc v = s.Of(s.Villager);
-        float[] a = Pos(v.Show("mouse 640 0", "wait 2"), "Local player:" + s.Villager);
-        Walk(a[0] + 2, a[1] - 2);
-        Walk(a[0], a[1] - 2);
-        s.Of(s.Shade).Show("hold W 0.25");
+        float[] a = Pos(v.Show(Look(1), "wait 2"), "Local player:" + s.Villager);
+        Walk(Aside(a), a[1] - 2 * s.Ahead);
+        Walk(a[0], a[1] - 2 * s.Ahead);
+        s.Of(s.Shade).Show("hold " + AheadKey + "0.25");
         if (seen)
         {
-            v.Show("mouse 640 720", "wait 2");
+            v.Show(Look(-1), "wait 2");
         }
         s.Of(s.Shade).Show("press Space", "wait 0.5");
         return v.Show();
@@ -179,7 +209,7 @@ public class Net : IClassFixture<Session>
     {
         Assert.DoesNotContain("Dragged", Grab(true));
         Assert.Equal(s.Shade, ShadeId(s.Of(s.Shade).Show()));
-        s.Of(s.Villager).Show("mouse 640 0", "wait 2.5");
+        s.Of(s.Villager).Show(Look(1), "wait 2.5");
     }
 
     [Fact] // Job 10: last, it converts the villager

@@ -150,7 +150,7 @@ public class Rules
     }
 
     [Fact]
-    public void BuildLampsLightsNoneOneOrACeiledThirdFurthestFirst()
+    public void BuildLampsLightsNoneOneOrACeiledThirdEachFurthestFromTheLit()
     {
         Lamps();
         Assert.NotNull(G.Find<City>());
@@ -158,20 +158,26 @@ public class Rules
         Assert.Single(Lit());
         Lamps(0, 40);
         Assert.Single(Lit());
-        Lamps(0, 1, 10);
-        Assert.Equal(new[] { 10f }, Lit());
+        Lamps(0, 1, 30, 31);
+        Assert.InRange(Lit().Max() - Lit().Min(), 29, 31);
         Lamps(0, 1, 2, 3, 30, 60, 61);
         Assert.Equal(3, Lit().Length);
         Assert.Contains(30f, Lit());
     }
 
     [Fact]
-    public void SpawnPointsAreEachAssignedOnce()
+    public void SpawnPointsAreEachAssignedOnceInARandomOrder()
     {
         G.Load(London.Build);
-        System.Collections.Generic.List<GameObject> got = SpawnPoint.AssignSpawnPoints();
-        Assert.Equal(4, got.Count);
-        Assert.All(SpawnPoint.SpawnPoints, s => Assert.Contains(s, got));
+        System.Collections.Generic.HashSet<GameObject> firsts = new System.Collections.Generic.HashSet<GameObject>();
+        for (int i = 0; i < 20; i++)
+        {
+            System.Collections.Generic.List<GameObject> got = SpawnPoint.AssignSpawnPoints();
+            Assert.Equal(4, got.Count);
+            Assert.All(SpawnPoint.SpawnPoints, s => Assert.Contains(s, got));
+            firsts.Add(got[0]);
+        }
+        Assert.True(firsts.Count > 1);
     }
 
     [Fact]

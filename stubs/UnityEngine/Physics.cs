@@ -172,20 +172,35 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = new RaycastHit();
-            hitInfo.distance = maxDistance;
+            foreach (RaycastHit hit in RaycastAll(ray.origin, ray.direction, maxDistance, layerMask))
+            {
+                if (hitInfo.collider == null || hit.distance <= hitInfo.distance)
+                {
+                    hitInfo = hit;
+                }
+            }
+            return hitInfo.collider != null;
+        }
+
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
+        {
+            Ray ray = new Ray(origin, direction);
+            List<RaycastHit> hits = new List<RaycastHit>();
             foreach (Collider c in Solids())
             {
                 Bounds b = c.bounds;
                 float d;
-                if ((layerMask >> c.gameObject.layer & 1) != 0 && !b.Contains(ray.origin) && b.IntersectRay(ray, out d) && d <= hitInfo.distance)
+                if ((layerMask >> c.gameObject.layer & 1) != 0 && !b.Contains(ray.origin) && b.IntersectRay(ray, out d) && d <= maxDistance)
                 {
-                    hitInfo.distance = d;
-                    hitInfo.collider = c;
-                    hitInfo.point = ray.GetPoint(d);
-                    hitInfo.textureCoord = new Vector2((hitInfo.point.x - b.min.x) / b.size.x, (hitInfo.point.z - b.min.z) / b.size.z);
+                    RaycastHit hit = new RaycastHit();
+                    hit.distance = d;
+                    hit.collider = c;
+                    hit.point = ray.GetPoint(d);
+                    hit.textureCoord = new Vector2((hit.point.x - b.min.x) / b.size.x, (hit.point.z - b.min.z) / b.size.z);
+                    hits.Add(hit);
                 }
             }
-            return hitInfo.collider != null;
+            return hits.ToArray();
         }
 
         internal static void Step()
