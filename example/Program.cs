@@ -63,46 +63,54 @@ public static class Program
             {
                 continue;
             }
-            switch (words[0])
+            try
             {
-                case "wait":
-                    Thread.Sleep(Seconds(words[1]));
-                    break;
-                case "hold":
-                    for (int i = 1; i < words.Length - 1; i++)
-                    {
-                        KeyCode key = Key(words[i]);
-                        input.Enqueue(() => Engine.SetKey(key, true));
-                    }
-                    Thread.Sleep(Seconds(words[words.Length - 1]));
-                    for (int i = 1; i < words.Length - 1; i++)
-                    {
-                        KeyCode key = Key(words[i]);
-                        input.Enqueue(() => Engine.SetKey(key, false));
-                    }
-                    break;
-                case "press":
-                    Press(Key(words[1]));
-                    break;
-                case "mouse":
-                case "click":
-                    float x = float.Parse(words[1], CultureInfo.InvariantCulture);
-                    float y = float.Parse(words[2], CultureInfo.InvariantCulture);
-                    input.Enqueue(() => Engine.SetMouse(x, y));
-                    if (words[0] == "click")
-                    {
-                        Press(KeyCode.Mouse0);
-                    }
-                    break;
-                case "show":
-                    input.Enqueue(() => Console.WriteLine(Engine.Show() + "--"));
-                    break;
-                case "quit":
-                    input.Enqueue(() => running = false);
-                    return;
-                default:
-                    Console.WriteLine("unknown command: " + line);
-                    break;
+                switch (words[0])
+                {
+                    case "wait":
+                        Thread.Sleep(Seconds(words[1]));
+                        break;
+                    case "hold":
+                        // every word is read before a key goes down, so that a bad one holds no key
+                        KeyCode[] keys = Array.ConvertAll(words[1..^1], Key);
+                        int time = Seconds(words[words.Length - 1]);
+                        foreach (KeyCode key in keys)
+                        {
+                            input.Enqueue(() => Engine.SetKey(key, true));
+                        }
+                        Thread.Sleep(time);
+                        foreach (KeyCode key in keys)
+                        {
+                            input.Enqueue(() => Engine.SetKey(key, false));
+                        }
+                        break;
+                    case "press":
+                        Press(Key(words[1]));
+                        break;
+                    case "mouse":
+                    case "click":
+                        float x = float.Parse(words[1], CultureInfo.InvariantCulture);
+                        float y = float.Parse(words[2], CultureInfo.InvariantCulture);
+                        input.Enqueue(() => Engine.SetMouse(x, y));
+                        if (words[0] == "click")
+                        {
+                            Press(KeyCode.Mouse0);
+                        }
+                        break;
+                    case "show":
+                        input.Enqueue(() => Console.WriteLine(Engine.Show() + "--"));
+                        break;
+                    case "quit":
+                        input.Enqueue(() => running = false);
+                        return;
+                    default:
+                        Console.WriteLine("unknown command: " + line);
+                        break;
+                }
+            }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+            {
+                Console.WriteLine("bad command: " + line);
             }
         }
         input.Enqueue(() => running = false);

@@ -132,6 +132,10 @@ public class AmbiencePlayer : MonoBehaviour
     {
         if (DoesTrackExist(clip))
         {
+            if (!GetTrackSource(clip).source.isPlaying)
+            {
+                GetTrackSource(clip).Restart();
+            }
             GetTrackSource(clip).targetVolume = 1.0f;
         }
         else

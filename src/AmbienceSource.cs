@@ -41,7 +41,7 @@ public class AmbienceSource : MonoBehaviour
         }        
 
         // Mark silent sources as redundant so the manager can reuse them
-        if (source.clip == null || source.volume < 0.01f || !source.isPlaying)
+        if (source.clip == null || (source.volume < 0.01f && tempVol < 0.01f) || !source.isPlaying)
         {
             redundant = true;
         }
@@ -56,5 +56,6 @@ public class AmbienceSource : MonoBehaviour
         source.Stop();
         source.Play();
         source.time = startPosition;
+        redundant = false;
     }
 }

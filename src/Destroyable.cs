@@ -24,7 +24,7 @@ public class Destroyable : MonoBehaviour
 
     public virtual void OnHit()
     {        
-        CurrentHealth -= MaxHealth / (AttacksUntilDestroyed - 1);
+        CurrentHealth -= MaxHealth / AttacksUntilDestroyed;
     }
 
     protected virtual void OnDead()

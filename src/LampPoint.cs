@@ -107,6 +107,8 @@ public class LampPoint : MonoBehaviour
 		LargeLamp.SetActive(false);
 		MediumLamp.SetActive(false);
 		SmallLamp.SetActive(false);
+		// Awake's SetState made the EmptyLamp prefab current: leave the prefab as it is
+		currentLamp = null;
 		SetLamp(EmptyLamp,0f);
 	}
 
@@ -195,7 +197,7 @@ public class LampPoint : MonoBehaviour
 
     private void OnAttackHit()
     {
-        attackTimer.Start(0.8f);
+        attackTimer.Start(0.8f, () => LampLight.intensity = 8);
     }
 
     public void NetworkSetState(LampState newState)
@@ -245,7 +247,10 @@ public class LampPoint : MonoBehaviour
 	}
 	private void SetState(LampState newState)
 	{
-        ManuallyRemoveLight();
+        if (newState == LampState.Empty)
+        {
+            ManuallyRemoveLight();
+        }
 
 		IsBuilding = false;
 		if(BuildingPlayer != null)

@@ -177,10 +177,13 @@ public class Player : MonoBehaviour
         }
 
         inventory = GetComponentInChildren<Inventory>();
-        inventory.player = this;
         if (inventory == null)
         {
             Debug.LogError("Inventory is null");
+        }
+        else
+        {
+            inventory.player = this;
         }
 
         StateHuman = ScriptableObject.CreateInstance<HumanState>();
@@ -350,7 +353,7 @@ public class Player : MonoBehaviour
         InLightCount = 0;
         foreach (Light light in lightDetector.LightsInReach)
         {
-            if (light == Lantern) continue;
+            if (light.gameObject == Lantern) continue;
             //if its an IN-WORLD light, not a spot light, then the player is in light.
             if (light.type == LightType.Point)
             {
@@ -542,16 +545,19 @@ public class Player : MonoBehaviour
             grabbedPlayer.FSM.ChangeState(grabbedPlayer.StateHuman);
         }
         FSM.ChangeGlobalState(StateNotGrabbing);
-        NetworkObject.Send(155, Target.Others, new object[] { NetworkID.id, grabbedPlayer.NetworkID.id });
+        NetworkObject.Send(155, Target.Others, grabbedPlayer != null ? new object[] { NetworkID.id, grabbedPlayer.NetworkID.id } : new object[] { NetworkID.id });
     }
 
     [RFC (155)]
     void UngrabNetwork(object[] objs)
     {
-        int grabbedID = (int)objs[1];
-        TNPlayer grabbedTNPlayer = new TNPlayer(grabbedID);
-        Player grabbedPlayer = city.FindPlayerByTNPlayer(grabbedTNPlayer);
-        grabbedPlayer.FSM.ChangeState(grabbedPlayer.StateHuman);
+        if (objs.Length > 1)
+        {
+            int grabbedID = (int)objs[1];
+            TNPlayer grabbedTNPlayer = new TNPlayer(grabbedID);
+            Player grabbedPlayer = city.FindPlayerByTNPlayer(grabbedTNPlayer);
+            grabbedPlayer.FSM.ChangeState(grabbedPlayer.StateHuman);
+        }
         FSM.ChangeGlobalState(StateNotGrabbing);
     }
 
@@ -615,6 +621,7 @@ public class Player : MonoBehaviour
 
     void OnDestroy()
     {
+        Messenger<Transform>.RemoveListener("Player created", UpdatePlayerList);
     }
 
     void UpdatePlayerList(Transform transform)

@@ -232,7 +232,7 @@ public class PlayerCam : MonoBehaviour
         foreach (Material material in go.renderer.materials)
         {
             Color color = material.color;
-            material.color = new Color(color.r, color.g, color.b, color.a + Time.deltaTime * FadeOutAmount);
+            material.color = new Color(color.r, color.g, color.b, color.a + Time.deltaTime * FadeInAmout);
         }
         if(go.renderer.material.color.a >= 1)
         {

@@ -15,6 +15,11 @@ public class SpawnPoint : MonoBehaviour
         SpawnPoints.Add(gameObject);
     }
 
+    void OnDestroy()
+    {
+        SpawnPoints.Remove(gameObject);
+    }
+
 	// Use this for initialization
 	void Start ()
 	{

@@ -18,7 +18,6 @@ static class G
     {
         TNManager.Disconnect();
         Engine.Reset();
-        SpawnPoint.SpawnPoints.Clear();
         PlayerCam.LampButton = null;
         PlayerCam.DisplayMap = false;
         Engine.LoadLevel(GlobalNames.SCENES.London, build);

@@ -122,6 +122,8 @@ public class Net : IClassFixture<Session>
         Assert.Equal(Pos(client, "Network player:1"), Pos(host, "Local player:1"));
         Assert.Equal(Lamps(host), Lamps(client));
         Assert.Equal(2, Lamps(client).Count(l => l.Contains("SmallLamp")));
+        Assert.Contains("Local player:2", s.Client.Show("press Foo", "hold W 1x", "wait"));
+        Assert.All(new[] { "press Foo", "hold W 1x", "wait" }, c => Assert.Contains("bad command: " + c + "\n", s.Client.Log));
     }
 
     [Fact] // Job 2, with no host there

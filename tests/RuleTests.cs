@@ -169,6 +169,7 @@ public class Rules
     public void SpawnPointsAreEachAssignedOnceInARandomOrder()
     {
         G.Load(London.Build);
+        G.Load(London.Build);
         System.Collections.Generic.HashSet<GameObject> firsts = new System.Collections.Generic.HashSet<GameObject>();
         for (int i = 0; i < 20; i++)
         {
@@ -197,7 +198,7 @@ public class Rules
     }
 
     [Fact]
-    public void LampHitByAnotherProcessGoesOutOnTheHostOnTheSecondHit()
+    public void LampHitByAnotherProcessGoesOutOnTheHostOnTheSecondHitLikeAnyDestroyable()
     {
         G.Start();
         LampPoint lamp = More.Lit();
@@ -205,6 +206,27 @@ public class Rules
         Assert.Equal(LampState.Small, lamp.state);
         G.Rfc(lamp, GlobalNames.RFCFUNCTIONS.LampAttacked);
         Assert.Equal(LampState.Empty, lamp.state);
+        Destroyable d = new GameObject("Crate").AddComponent<Destroyable>();
+        G.Run(0.02f);
+        d.Attack();
+        G.Run(0.02f);
+        Assert.True(d != null);
+        d.Attack();
+        G.Run(0.02f);
+        Assert.True(d == null);
+    }
+
+    [Fact]
+    public void UnGrabWithNoPlayerReleasesTheShadeHereAndOnTheOthers()
+    {
+        Player p = G.Shade();
+        p.Grab(GameObject.FindGameObjectWithTag("Item"));
+        Assert.True(p.IsGrabbing);
+        p.UnGrab(null);
+        Assert.False(p.IsGrabbing);
+        p.Grab(GameObject.FindGameObjectWithTag("Item"));
+        G.Rfc(p, 155, p.NetworkID.id);
+        Assert.False(p.IsGrabbing);
     }
 
     [Fact]
@@ -215,6 +237,9 @@ public class Rules
         G.Put(p, lamp.transform.position.x + 2, lamp.transform.position.z);
         G.Run(1);
         Assert.InRange(p.Health.CurrentHealth, 75, 85);
+        lamp.SwitchToState(LampState.Medium);
+        G.Run(0.1f);
+        Assert.True(p.IsInLight);
         G.Put(p, 0, 0);
         float h = p.Health.CurrentHealth;
         G.Run(7);
@@ -234,11 +259,16 @@ public class Rules
         G.Load(London.Build);
         AmbiencePlayer a = AmbiencePlayer.Instance;
         AmbiencePlayer.PlayTrack(a.Menu1);
-        G.Run(0.5f);
+        AmbiencePlayer.PlayTrack(a.Ambience1);
+        G.Run(0.02f);
         AmbiencePlayer.PlayTrack(a.Menu2);
         AmbiencePlayer.PlayTrack(a.Menu2);
         G.Run(0.5f);
-        Assert.NotSame(Source(a.Menu1), Source(a.Menu2));
+        Assert.Equal(3, new[] { Source(a.Menu1), Source(a.Ambience1), Source(a.Menu2) }.Distinct().Count());
+        AmbiencePlayer.StopTrack(a.Menu2);
+        G.Run(0.1f);
+        AmbiencePlayer.PlayTrack(a.Menu2);
+        Assert.True(Source(a.Menu2).source.isPlaying);
         AmbienceSource first = Source(a.Menu1);
         AmbiencePlayer.TurnDownTrack(a.Menu1);
         G.Run(4);

@@ -24,6 +24,15 @@ public static class Messenger
         list.Add(handler);
     }
 
+    internal static void Remove(string eventType, Delegate handler)
+    {
+        List<Delegate> list;
+        if (listeners.TryGetValue(eventType, out list))
+        {
+            list.Remove(handler);
+        }
+    }
+
     // Listeners on destroyed objects are dropped (scenes are rebuilt in one process by the tests).
     internal static Delegate[] Listeners(string eventType)
     {
@@ -42,6 +51,11 @@ public static class Messenger<T>
     public static void AddListener(string eventType, Callback<T> handler)
     {
         Messenger.Add(eventType, handler);
+    }
+
+    public static void RemoveListener(string eventType, Callback<T> handler)
+    {
+        Messenger.Remove(eventType, handler);
     }
 
     public static void Invoke(string eventType, T arg1)
