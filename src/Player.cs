@@ -283,7 +283,7 @@ public class Player : MonoBehaviour
             objectFader.AlwaysVisible = true;
             ChangeLayersRecursively(transform, LayerMask.NameToLayer("Player"));
 
-            NetworkObject.Send(130, Target.Others, new object[] { TNManager.player.id, TNManager.player.name });
+            NetworkObject.Send(GlobalNames.RFCFUNCTIONS.SetPlayerID, Target.Others, new object[] { TNManager.player.id, TNManager.player.name });
         }
         else {
             name = "Network player";
@@ -398,12 +398,12 @@ public class Player : MonoBehaviour
                 {
                     
                     SwitchToShadeState();
-                    NetworkObject.Send(140, Target.Others);
+                    NetworkObject.Send(GlobalNames.RFCFUNCTIONS.SwitchToShadeState, Target.Others);
                 }
                 else if (IsShade)
                 {
                     SwitchToHumanState();
-                    NetworkObject.Send(141, Target.Others);
+                    NetworkObject.Send(GlobalNames.RFCFUNCTIONS.SwitchToHumanState, Target.Others);
                 }
             }
 
@@ -414,7 +414,7 @@ public class Player : MonoBehaviour
             
             if (buildMoveInfo != null)
             {
-                NetworkObject.SendQuickly(123, Target.Others, new object[] { buildMoveInfo.Serialize() });
+                NetworkObject.SendQuickly(GlobalNames.RFCFUNCTIONS.NetworkMove, Target.Others, new object[] { buildMoveInfo.Serialize() });
             }
 
 
@@ -442,7 +442,7 @@ public class Player : MonoBehaviour
         FSM.LateUpdate();
     }
 
-    [RFC (123)]
+    [RFC (GlobalNames.RFCFUNCTIONS.NetworkMove)]
     void NetworkMove(object[] objList)
     {
         networkedMoves.Enqueue(MoveInfo.Unserialize((byte[])objList[0]));
@@ -468,7 +468,7 @@ public class Player : MonoBehaviour
 
     }
 
-    [RFC (140)]
+    [RFC (GlobalNames.RFCFUNCTIONS.SwitchToShadeState)]
     public void SwitchToShadeState()
     {
         try
@@ -486,7 +486,7 @@ public class Player : MonoBehaviour
         
     }
 
-    [RFC (141)]
+    [RFC (GlobalNames.RFCFUNCTIONS.SwitchToHumanState)]
     public void SwitchToHumanState()
     {
         if (FSM.GlobalState == StateNotGrabbing && FSM.CurrentState != StateHuman)
@@ -498,10 +498,10 @@ public class Player : MonoBehaviour
 
     void PingPressed()
     {
-        NetworkObject.Send(60, Target.All);
+        NetworkObject.Send(GlobalNames.RFCFUNCTIONS.SendPing, Target.All);
     }
 
-    [RFC (60)]
+    [RFC (GlobalNames.RFCFUNCTIONS.SendPing)]
     void ShowPing()
     {
         PlayerCam.AddPing(gameObject);
@@ -545,10 +545,10 @@ public class Player : MonoBehaviour
             grabbedPlayer.FSM.ChangeState(grabbedPlayer.StateHuman);
         }
         FSM.ChangeGlobalState(StateNotGrabbing);
-        NetworkObject.Send(155, Target.Others, grabbedPlayer != null ? new object[] { NetworkID.id, grabbedPlayer.NetworkID.id } : new object[] { NetworkID.id });
+        NetworkObject.Send(GlobalNames.RFCFUNCTIONS.Ungrab, Target.Others, grabbedPlayer != null ? new object[] { NetworkID.id, grabbedPlayer.NetworkID.id } : new object[] { NetworkID.id });
     }
 
-    [RFC (155)]
+    [RFC (GlobalNames.RFCFUNCTIONS.Ungrab)]
     void UngrabNetwork(object[] objs)
     {
         if (objs.Length > 1)
@@ -603,7 +603,7 @@ public class Player : MonoBehaviour
 
     }
 
-    [RFC (157)]
+    [RFC (GlobalNames.RFCFUNCTIONS.ConvertedToShade)]
     public void ConvertedToShade(object[] objs)
     {
         if (objs.Length > 0)
@@ -643,12 +643,12 @@ public class Player : MonoBehaviour
 
         if (IsLocalPlayer)
         {
-            NetworkObject.Send(130, Target.Others, new object[] { NetworkID.id });
+            NetworkObject.Send(GlobalNames.RFCFUNCTIONS.SetPlayerID, Target.Others, new object[] { NetworkID.id });
         }
         
     }
 
-    [RFC (130)]
+    [RFC (GlobalNames.RFCFUNCTIONS.SetPlayerID)]
     void SetTNPlayerID(object[] objs)
     {
         TNPlayer id = new TNPlayer((int)objs[0]);
@@ -662,10 +662,10 @@ public class Player : MonoBehaviour
         
         sfx.Play(sfx.shadeDeath);
         Particles_ShadeHurt.enableEmission = false;
-        NetworkObject.Send(160, Target.All);
+        NetworkObject.Send(GlobalNames.RFCFUNCTIONS.OnShadeDeath, Target.All);
     }
 
-    [RFC(160)]
+    [RFC(GlobalNames.RFCFUNCTIONS.OnShadeDeath)]
     void NetworkShadeDeath()
     {
         FSM.ChangeState(StateDeadShade);
@@ -678,10 +678,10 @@ public class Player : MonoBehaviour
     public void ShadeRespawn()
     {
         ShadeSpawnArea saa = city.FindShadeSpawnPoint(this);
-        NetworkObject.Send(161, Target.All, saa.GetComponent<TNObject>().uid);
+        NetworkObject.Send(GlobalNames.RFCFUNCTIONS.OnShadeRespawn, Target.All, saa.GetComponent<TNObject>().uid);
     }
 
-    [RFC (161)]
+    [RFC (GlobalNames.RFCFUNCTIONS.OnShadeRespawn)]
     void NetworkShadeRespawn(object[] objs)
     {
         uint networkid = (uint)objs[0];
@@ -701,7 +701,7 @@ public class Player : MonoBehaviour
         currentMesh.SetActive(render);
     }
 
-    [RFC (201)]
+    [RFC (GlobalNames.RFCFUNCTIONS.AskForBuildingPermission)]
     public void AskForBuildingPermission(object[] objs)
     {
         int lampID = (int)objs[0];
@@ -717,15 +717,15 @@ public class Player : MonoBehaviour
         //restriction that only one village can build at a time
         if (!point.IsBuilding && point.state != LampState.Large)
         {
-            NetworkObject.Send(202, Target.All, lampID, true);
+            NetworkObject.Send(GlobalNames.RFCFUNCTIONS.LampBuildAnswer, Target.All, lampID, true);
         }
         else
         {
-            NetworkObject.Send(202, Target.All, lampID, false);
+            NetworkObject.Send(GlobalNames.RFCFUNCTIONS.LampBuildAnswer, Target.All, lampID, false);
         }
     }
 
-    [RFC (202)]
+    [RFC (GlobalNames.RFCFUNCTIONS.LampBuildAnswer)]
     void LampBuildAnswer(object[] objs)
     {
         int lampID = (int)objs[0];
