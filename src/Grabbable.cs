@@ -98,9 +98,7 @@ public class Grabbable : GPComponent
     {
         TNPlayer asker = new TNPlayer(askerID);
         TNPlayer attached = new TNPlayer(attachedID);
-        bool a = answer;
-
-        if (a)
+        if (answer)
         {                
             Player pAsker = attachedTo.city.FindPlayerByTNPlayer(asker);
             Player pAttached = attachedTo.city.FindPlayerByTNPlayer(attached);
