@@ -174,12 +174,12 @@ public class City : MonoBehaviour
     [TNet.RFC((byte)GameCommand.GameCreatePlayer)]
     private void CreatePlayer(object[] objs)
     {
-        Object[] Listens = FindObjectsOfType(typeof(AudioListener));
+        Object[] listeners = FindObjectsOfType(typeof(AudioListener));
 
-        foreach (Object e in Listens)
+        foreach (Object e in listeners)
         {
-            AudioListener ini = e as AudioListener;
-            ini.enabled = false;
+            AudioListener listener = e as AudioListener;
+            listener.enabled = false;
         }
 
         TNManager.Create(PlayerPrefab, (Vector3)objs[0] + Vector3.up * 2f, Quaternion.identity);        
