@@ -4,5 +4,5 @@
 public enum Events : byte
 {
     SendStartLamp = GlobalNames.RFCFUNCTIONS.AskForBuildingPermission,
-    SendConvertMobilize = GlobalNames.RFCFUNCTIONS.ConvertedToShade
+    SendConvertedToShade = GlobalNames.RFCFUNCTIONS.ConvertedToShade
 }

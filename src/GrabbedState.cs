@@ -61,7 +61,7 @@ public class GrabbedState : PlayerSMState<Player>
         player.Health.CurrentHealth = (1 - elapsedConvertedTime / player.Settings.Human.ConversionTime) * player.Settings.Human.MaxHealth;
         if (elapsedConvertedTime >= player.Settings.Human.ConversionTime)
         {
-            player.NetworkObject.Send((byte)Events.SendConvertMobilize, TNet.Target.All, GrabbingPlayer.NetworkID.id);
+            player.NetworkObject.Send((byte)Events.SendConvertedToShade, TNet.Target.All, GrabbingPlayer.NetworkID.id);
         }
         return info;
     }
