@@ -179,7 +179,7 @@ public class PlayerCam : MonoBehaviour
         {
             float health = Player.gameObject.GetComponent<Player>().Health.CurrentHealth;
             float maxhealth = Player.gameObject.GetComponent<Player>().Health.MaxHealth;
-            this.GetComponent<ScreenOverlay>().intensity = (((float)maxhealth - (float)health) / (float)maxhealth) * 3;
+            this.GetComponent<ScreenOverlay>().intensity = ((maxhealth - health) / maxhealth) * 3;
         }
     }
 
@@ -302,7 +302,7 @@ public class PlayerCam : MonoBehaviour
     {
         var p = Camera.main.WorldToScreenPoint(worldPosition);
         if (p.z < 0)
-            p = Camera.main.WorldToScreenPoint(worldPosition + 5 * (Vector3)(cam.transform.forward * -p.z));
+            p = Camera.main.WorldToScreenPoint(worldPosition + 5 * (cam.transform.forward * -p.z));
         if (p.y > Screen.height)
             p.y = Screen.height;
         if (p.x > Screen.width)
@@ -311,7 +311,6 @@ public class PlayerCam : MonoBehaviour
             p.y = 0;
         if (p.x < 0)
             p.x = 0;
-        var rect = new Rect(p.x, Screen.height - p.y, cam.PingWidth, cam.PingHeight);
-        return rect;
+        return new Rect(p.x, Screen.height - p.y, cam.PingWidth, cam.PingHeight);
     }
 }
