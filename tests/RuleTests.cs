@@ -118,7 +118,7 @@ public class Rules
         Assert.Empty(spy.Got);
         lamp.SwitchToState(LampState.Small);
         G.Press(KeyCode.Space);
-        G.Rfc(p, 201, lamp.LampID);
+        G.Rfc(p, GlobalNames.RFCFUNCTIONS.AskForBuildingPermission, lamp.LampID);
         Assert.Equal(new object[] { lamp.LampID, true }, spy.Got[0]);
         Assert.Equal(new object[] { lamp.LampID, false }, spy.Got[1]);
     }
@@ -225,7 +225,7 @@ public class Rules
         p.UnGrab(null);
         Assert.False(p.IsGrabbing);
         p.Grab(GameObject.FindGameObjectWithTag("Item"));
-        G.Rfc(p, 155, p.NetworkID.id);
+        G.Rfc(p, GlobalNames.RFCFUNCTIONS.Ungrab, p.NetworkID.id);
         Assert.False(p.IsGrabbing);
     }
 
